@@ -36,7 +36,7 @@ namespace Remotable
                 {
                     // The invocation list is a snapshot, so subscribers removed during delivery
                     // still get this message.
-                    invocationList = this.MessageReceived.GetInvocationList();
+                    invocationList = this.MessageReceived?.GetInvocationList();
                 }
                 catch (System.MemberAccessException e)
                 {
