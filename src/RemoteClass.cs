@@ -30,7 +30,6 @@ namespace Remotable
         {
             if (MessageReceived != null)
             {
-                MessageHandler tmpDelegate = null;
                 Delegate[] invocationList = null;
                 try
                 {
@@ -47,14 +46,13 @@ namespace Remotable
                 {
                     lock (this)
                     {
-                        foreach (Delegate del in invocationList)
+                        foreach (MessageHandler del in invocationList)
                         {
-                            tmpDelegate = (Remotable.MessageHandler)del;
                             WrapperDelegate wrapperDelegate = new WrapperDelegate(BeginSend);
                             AsyncCallback callback = new AsyncCallback(EndSend);
                             // Each listener is called asynchronously, so one slow or dead client
                             // does not block the sender or the others.
-                            wrapperDelegate.BeginInvoke(chatMsg, tmpDelegate, callback, wrapperDelegate);
+                            wrapperDelegate.BeginInvoke(chatMsg, del, callback, wrapperDelegate);
                         }
                     }
                 }
