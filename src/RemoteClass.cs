@@ -37,7 +37,7 @@ namespace Remotable
                     // still get this message.
                     invocationList = this.MessageReceived?.GetInvocationList();
                 }
-                catch (System.MemberAccessException e)
+                catch (MemberAccessException e)
                 {
                     throw new Exception("ERROR", e);
                 }
@@ -81,7 +81,6 @@ namespace Remotable
             // instance that began the call.
             WrapperDelegate wrapperDelegate = (WrapperDelegate)result.AsyncState;
             wrapperDelegate.EndInvoke(result);
-            return;
         }
     }
 }
